@@ -1,0 +1,6 @@
+namespace ElraRix {
+
+	public partial class App : System.Windows.Application {
+
+	}
+}
