@@ -47,14 +47,14 @@ namespace ElraRix
 		[DllImport("mpr.dll", EntryPoint = "WNetAddConnection1")]
 		protected static extern UInt32 WNetAddConnection1(string lpRemoteName, string lpPassword, string lpUsername);
 
-		[DllImport("mpr.dll", EntryPoint = "WNetAddConnection2")]
+		[DllImport("mpr.dll", EntryPoint = "WNetAddConnection2", CharSet = CharSet.Unicode)]
 		protected static extern UInt32 WNetAddConnection2(ref NETRESOURCE lpNetResource, string lpPassword, string lpUsername, UInt32 dwFlags);
 
 		[DllImport("mpr.dll", EntryPoint = "WNetAddConnection3")]
 		protected static extern UInt32 WNetAddConnection3(IntPtr hWndOwner, ref NETRESOURCE lpNetResource, string lpPassword, string lpUserName, UInt32 dwFlags);
 
 		[DllImport("mpr.dll", EntryPoint = "WNetGetConnection")]
-		protected static extern UInt32 WNetGetConnection(string lpLocalName, ref char[] lpRemoteName, UInt32 lpnLength);
+		protected static extern UInt32 WNetGetConnection(string lpLocalName, char[] lpRemoteName, ref UInt32 lpnLength);
 
 		[DllImport("kernel32.dll", EntryPoint = "SetVolumeLabel", SetLastError = true, CharSet = CharSet.Auto)]
 		protected static extern bool SetVolumeLabel(string driveLetter, string volumeName);
@@ -140,7 +140,8 @@ namespace ElraRix
 					retVal = (char)(i+65);
 					
 					char[] chars = new char[512];
-					switch (WNetGetConnection(retVal + ":", ref chars, 512))
+					UInt32 length = 512;
+					switch (WNetGetConnection(retVal + ":", chars, ref length))
 					{
 						// A remembered mapping counts as taken even while unavailable, although
 						// GetLogicalDrives reports its letter as absent.
@@ -169,7 +170,8 @@ namespace ElraRix
 					drive = (char)(i+65);
 
 					char[] chars = new char[512];
-					switch (WNetGetConnection(drive + ":", ref chars, 512))
+					UInt32 length = 512;
+					switch (WNetGetConnection(drive + ":", chars, ref length))
 					{
 						case (int)ERROR_SUCCESS: continue;
 						case (int)ERROR_CONNECTION_UNAVAIL: continue;
