@@ -497,8 +497,16 @@ namespace ElraRix
             if (!async) t.Join();
         }
 
+        // Correction de la Registry pour la machine (administrateur) : autorise le client WebDAV
+        // à envoyer les identifiants en HTTP plat
         public static void PatchAdminRegistry()
         {
+            try
+            {
+                RegistryKey regK = Registry.LocalMachine.OpenSubKey("SYSTEM").OpenSubKey("CurrentControlSet").OpenSubKey("Services").OpenSubKey("WebClient").OpenSubKey("Parameters", true);
+                regK.SetValue("BasicAuthLevel", 2, RegistryValueKind.DWord);
+            }
+            catch (Exception) { }
         }
 
         // Correction de la Registry pour un utilisateur
