@@ -17,6 +17,13 @@ namespace ElraRix
             // Bind the window
             this.DataContext = UIController.Default;
 
+            // The spinner shows until UIController raises ShowForm, then the sign-in form replaces it.
+            ContentCtrl.Content = new LoadingScreenControl();
+            UIController.Default.PropertyChanged += (sender, e) => {
+                if (e.PropertyName == "ShowForm" && UIController.Default.ShowForm)
+                    ContentCtrl.Content = new LoginFormControl();
+            };
+
             // Preset loading runs off the UI thread so the window shows at once; the sign-in form
             // opens only after presets load.
             Thread async = new Thread(() => {
