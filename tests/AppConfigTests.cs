@@ -14,12 +14,13 @@ namespace ElraRix.Tests
         [Fact]
         public void ImportReadsSwitchesAndAbortsOnARepeatedOne()
         {
-            AppConfig.import(new[] { "/Platform=Drive.Example.ORG", "/explore", "Login=skipped", "/Drive=X" });
+            AppConfig.import(new[] { "/Platform=Drive.Example.ORG", "/explore", "Login=skipped", "/Drive=X", "/?" });
 
             Assert.Equal("Drive.Example.ORG", AppConfig.Data["platform"]);
             Assert.Equal("", AppConfig.Data["explore"]);
             Assert.False(AppConfig.Data.ContainsKey("login"));
-            Assert.Equal(3, AppConfig.Data.Count);
+            Assert.True(AppConfig.Data.ContainsKey("?"));
+            Assert.Equal(4, AppConfig.Data.Count);
 
             Assert.Throws<ArgumentException>(() => AppConfig.import(new[] { "/drive=Y" }));
             Assert.Equal("X", AppConfig.Data["drive"]);
@@ -33,6 +34,10 @@ namespace ElraRix.Tests
             software.DeleteSubKeyTree("SolvazaDAV", false);
             try
             {
+                // On a first start nothing is saved yet: the import reads nothing and doesn't throw.
+                AppConfig.importRegistry();
+                Assert.Equal(0, AppConfig.Data.Count);
+
                 Assert.True(AppConfig.set("Login", "Jeanne"));
                 Assert.True(AppConfig.set("platform", "drive.example.org"));
                 software.OpenSubKey("SolvazaDAV", true).SetValue("Explore", 0, RegistryValueKind.DWord);
