@@ -77,7 +77,7 @@ namespace ElraRix
             {
                 Letters[index++] = drive;
             }
-            PreferedDrive = Letters[index - 1];
+            PreferedDrive = index > 0 ? Letters[index - 1] : '\0';
             OpenExplorer = true;
         }
 
@@ -119,7 +119,9 @@ namespace ElraRix
             {
                 response = (HttpWebResponse)e.Response;
             }
-            if (response != null && response.Headers["X-SydaNo-Version"] != null)
+            bool found = response != null && response.Headers["X-SydaNo-Version"] != null;
+            response?.Close();
+            if (found)
             {
                 return true;
             }
@@ -145,13 +147,14 @@ namespace ElraRix
                     if (response.ContentType.StartsWith("image", StringComparison.OrdinalIgnoreCase))
                     {
                         Stream stream = response.GetResponseStream();
-                        Stream memStream = new MemoryStream((int)response.ContentLength);
+                        Stream memStream = new MemoryStream((int)Math.Max(response.ContentLength, 0));
                         stream.CopyTo(memStream);
                         stream.Close();
                         memStream.Position = 0;
                         return memStream;
                     }
                 }
+                response.Close();
             }
             catch (Exception) { }
             return null;
@@ -327,6 +330,7 @@ namespace ElraRix
             {
                 response = e.Response as HttpWebResponse;
             }
+            if (response == null) return;
             string answer = new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             if (response.StatusCode == HttpStatusCode.OK)
             {
