@@ -25,7 +25,7 @@ namespace ElraRix
 		public static readonly DependencyProperty BaseBackgroundProperty = DependencyProperty.Register("BaseBackground", typeof(SolidColorBrush), typeof(FancyButton), new PropertyMetadata(null));
 
 		protected Color BaseColor{ get; set; }
-		public SolidColorBrush BaseBackground { get; set; }
+		public SolidColorBrush BaseBackground { get { return (SolidColorBrush)GetValue(BaseBackgroundProperty); } set { SetValue(BaseBackgroundProperty, value); } }
 
 		protected SolidColorBrush HoverBackground { get; set; }
 
