@@ -92,12 +92,13 @@ namespace ElraRix
 			return cookieData.ToString();
 		}
 		/// <summary>
-		/// Only a return value equal to ERROR_ACCESS_DENIED (5) gives false; any other value gives
-		/// true.
+		/// A failed call (0) and a rejected cookie (5, the value of ERROR_ACCESS_DENIED) give false;
+		/// any other value gives true.
 		/// </summary>
 		public static bool SetCookie(string url, string cookieName, string cookieData)
 		{
-			return InternetSetCookieEx(url, cookieName, cookieData, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) != (Int32)ERROR_ACCESS_DENIED;
+			int state = InternetSetCookieEx(url, cookieName, cookieData, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero);
+			return state != 0 && state != (Int32)ERROR_ACCESS_DENIED;
 		}
 
 		/// <summary>
