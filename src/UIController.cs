@@ -268,10 +268,10 @@ namespace ElraRix
                 if (m.Success)
                 {
                     string token = m.Groups[1].Value;
-                    Uri _testUri = new Uri(url);
+                    Uri authUri = new Uri(url);
                     // Écriture du token dans l'application Shell (pour les DLL / appels externes)
                     // ATTENTION: le cookie ne passera que si l'URL des requêtes DLL == Host (pas de subdomain)
-                    if (!DriveMount.SetCookie(_testUri.Scheme + "://" + _testUri.Host, "mso-token", token + ";Secure;HttpOnly;Expires=" + DateTime.Now.AddMonths(6).ToString("R")))
+                    if (!DriveMount.SetCookie(authUri.Scheme + "://" + authUri.Host, "mso-token", token + ";Secure;HttpOnly;Expires=" + DateTime.Now.AddMonths(6).ToString("R")))
                     {
                         MessageBox.Show("Les informations d'authentification n'ont pas pu être sauvegardées sur la machine. Le lecteur a bien été connecté mais il est possible qu'une reconnexion soit nécessaire au prochain redémarrage.");
                     }
@@ -317,14 +317,14 @@ namespace ElraRix
         // Récupération des infos du serveur
         protected void GetConfig(string url)
         {
-            HttpWebRequest authRequest = (HttpWebRequest)WebRequest.Create(url);
-            authRequest.Accept = "application/json";
-            authRequest.UserAgent = UIController.UserAgent;
-            authRequest.Headers.Add("Accept-Language", CultureInfo.CurrentUICulture.Name + ",en-US;q=0.6,en;q=0.4");
+            HttpWebRequest configRequest = (HttpWebRequest)WebRequest.Create(url);
+            configRequest.Accept = "application/json";
+            configRequest.UserAgent = UIController.UserAgent;
+            configRequest.Headers.Add("Accept-Language", CultureInfo.CurrentUICulture.Name + ",en-US;q=0.6,en;q=0.4");
             HttpWebResponse response;
             try
             {
-                response = authRequest.GetResponse() as HttpWebResponse;
+                response = configRequest.GetResponse() as HttpWebResponse;
             }
             catch (WebException e)
             {
@@ -415,29 +415,26 @@ namespace ElraRix
                             remainingDrives.Insert(0, PreferedDrive);
                         }
                         // On tente 3 fois de suite par lettre en cas d'échec
-                        const uint CONNECT_UPDATE_PROFILE = 0x1;
-                        const uint CONNECT_INTERACTIVE = 0x8;
-                        const uint CONNECT_CMD_SAVECRED = 0x1000;
-                        uint pNETCONDITIONS = CONNECT_INTERACTIVE | CONNECT_CMD_SAVECRED;
+                        uint connectFlags = DriveMount.CONNECT_INTERACTIVE | DriveMount.CONNECT_CMD_SAVECRED;
                         if (RememberRestart.HasValue)
                         {
                             if (RememberRestart.Value)
                             {
-                                pNETCONDITIONS |= CONNECT_UPDATE_PROFILE;
+                                connectFlags |= DriveMount.CONNECT_UPDATE_PROFILE;
                             }
                         }
                         bool success = false;
-                        uint nerressult = 1;
+                        uint connectResult = 1;
                         while (remainingDrives.Count > 0)
                         {
                             desiredDrive = (char)remainingDrives[0];
                             remainingDrives.RemoveAt(0);
-                            string _mountSrc = confurl + "dav";
-                            for (byte i = 0; nerressult != 0 && i < 3; i++)
+                            string mountSource = confurl + "dav";
+                            for (byte i = 0; connectResult != 0 && i < 3; i++)
                             {
-                                nerressult = DriveMount.Connect(_mountSrc, desiredDrive, Login, Password, pNETCONDITIONS);
+                                connectResult = DriveMount.Connect(mountSource, desiredDrive, Login, Password, connectFlags);
                             }
-                            if (nerressult == 0)
+                            if (connectResult == 0)
                             {
                                 success = true;
                                 break;
@@ -445,7 +442,7 @@ namespace ElraRix
                         }
                         if (success == false)
                         {
-                            throw new Exception("Impossible de monter le lecteur réseau:\r\n\r\n" + nerressult.ToString() + " " + DriveMount.GetErrorMessage((int)nerressult));
+                            throw new Exception("Impossible de monter le lecteur réseau:\r\n\r\n" + connectResult.ToString() + " " + DriveMount.GetErrorMessage((int)connectResult));
                         }
 
                         // Patch du label du lecteur dans l'explorateur (idéalement au moment du montage)
