@@ -76,7 +76,7 @@ namespace ElraRix
 			}
 		}
 
-		private void KbdHandler(object subsender, System.Windows.Input.KeyEventArgs args)
+		private void KbdHandler(object sender, System.Windows.Input.KeyEventArgs args)
 		{
 			if (args.Key == System.Windows.Input.Key.Return && !UIController.Default.Connecting)
 			{

@@ -17,7 +17,7 @@ namespace ElraRix
 			AppConfig.import(args);
 			AppConfig.importRegistry();
 
-			if (AppConfig.Data.ContainsKey(("?")) || AppConfig.Data.ContainsKey("help"))
+			if (AppConfig.Data.ContainsKey("?") || AppConfig.Data.ContainsKey("help"))
 			{
 				MessageBox.Show("Options en ligne de commande :\r\n\r\n" +
 				" /Platform=<url>\tAdresse d'accès vers la plateforme.\r\n \t\t(Ex : plateforme.sydano.example)\r\n\r\n" +
@@ -43,7 +43,7 @@ namespace ElraRix
 				return;
 			}
 
-			App App = new App();
+			App app = new App();
 			// Bit 0x01 marks the platform, 0x02 the login and 0x04 the password. When all three
 			// are set (0x07), the tool connects without showing the window.
 			int LoadedFlags = 0;
@@ -127,8 +127,8 @@ namespace ElraRix
 				return;
 			}
 
-			App.InitializeComponent();
-			App.Run();
+			app.InitializeComponent();
+			app.Run();
 		}
 
 	}
