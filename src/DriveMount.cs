@@ -98,7 +98,7 @@ namespace ElraRix
 		public static bool SetCookie(string url, string cookieName, string cookieData)
 		{
 			int state = InternetSetCookieEx(url, cookieName, cookieData, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero);
-			return state != 0 && state != (Int32)ERROR_ACCESS_DENIED;
+			return state != 0 && state != ERROR_ACCESS_DENIED;
 		}
 
 		/// <summary>
@@ -135,10 +135,10 @@ namespace ElraRix
 
 			for(int i = 25; i >= 0; i--)
 			{
-				// Bit i stands for letter 'A' + i, so bit 0 is A and bit 25 is Z. 65 is 'A'.
+				// Bit i stands for letter 'A' + i, so bit 0 is A and bit 25 is Z.
 				if ((mask >> i & 1) == 0)
 				{
-					retVal = (char)(i+65);
+					retVal = (char)('A' + i);
 					
 					char[] chars = new char[512];
 					UInt32 length = 512;
@@ -146,8 +146,8 @@ namespace ElraRix
 					{
 						// A remembered mapping counts as taken even while unavailable, although
 						// GetLogicalDrives reports its letter as absent.
-						case (int)ERROR_SUCCESS: continue;
-						case (int)ERROR_CONNECTION_UNAVAIL: continue;
+						case ERROR_SUCCESS: continue;
+						case ERROR_CONNECTION_UNAVAIL: continue;
  						default: return retVal;
 					}
 				}
@@ -168,14 +168,14 @@ namespace ElraRix
 			{
 				if ((mask >> i & 1) == 0)
 				{
-					drive = (char)(i+65);
+					drive = (char)('A' + i);
 
 					char[] chars = new char[512];
 					UInt32 length = 512;
 					switch (WNetGetConnection(drive + ":", chars, ref length))
 					{
-						case (int)ERROR_SUCCESS: continue;
-						case (int)ERROR_CONNECTION_UNAVAIL: continue;
+						case ERROR_SUCCESS: continue;
+						case ERROR_CONNECTION_UNAVAIL: continue;
 						default: retVal.Add(drive);
 							break;
 					}
