@@ -70,7 +70,6 @@ namespace ElraRix
 
 		protected void OnLoaded(object sender, EventArgs e) 
 		{
-			BaseBackground = (SolidColorBrush)GetValue(BaseBackgroundProperty);
 			if (BaseBackground is null)
 			{
 				BaseBackground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 0, 0, 0));
